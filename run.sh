@@ -13,7 +13,9 @@ if [ -n "$missing" ]; then
 	apt-get update
 	DEBIAN_FRONTEND=noninteractive apt-get install -y --no-install-recommends $missing
 fi
+set -a
 . "$top/stubs/sqlserver.env"
+set +a
 export ODBCSYSINI="$top/stubs" ODBCINI="$top/stubs/odbc.ini" PGPORT="$SQLSERVER_PORT" MONO_IOMAP=all
 export LD_LIBRARY_PATH="$(dirname "$(dpkg -L odbc-postgresql | grep -m 1 'psqlodbcw\.so$')")${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 bash "$top/stubs/sqlserver.sh"

@@ -62,9 +62,9 @@ namespace Moletrator.SQLDocumentor
 		{
 			string connectionString = "Driver={SQL Server};Server=" + SQLServer + ";Database=master;";
 			if (Username != null)
-				connectionString += "UID={" + Username.Replace("}", "}}") + "};";
+				connectionString += "UID=" + Username + ";";
 			if (Password != null)
-				connectionString += "PWD={" + Password.Replace("}", "}}") + "};";
+				connectionString += "PWD=" + Password + ";";
 			ArrayList databases = new ArrayList();
 			using (OdbcConnection connection = new OdbcConnection(connectionString))
 			{

@@ -888,12 +888,10 @@ namespace AD_Users
 			{
 				foreach (string s in args)
 				{
-					// This matches only when "sqlServer" is not at the start of the argument. The
-					// substring cuts by the word's length from position 0, so whatever comes
-					// before the word stays in the value.
-					if(s.IndexOf("sqlServer")>=1)
+					// The server name is what follows "/sqlServer:".
+					if(s.IndexOf("/sqlServer:")>=0)
 					{
-						sqlServer = s.Substring("sqlServer".Length,s.Length-"sqlServer".Length);
+						sqlServer = s.Substring("/sqlServer:".Length,s.Length-"/sqlServer:".Length);
 						FormODBC formODBC = new FormODBC(this);
 						formODBC.SetSqlServer(sqlServer,dbUsername,dbPassword, dbDatabase,dbTable);
 						formODBC.ReadData();
