@@ -19,6 +19,7 @@ set +a
 export ODBCSYSINI="$top/stubs" ODBCINI="$top/stubs/odbc.ini" PGPORT="$SQLSERVER_PORT" MONO_IOMAP=all
 export LD_LIBRARY_PATH="$(dirname "$(dpkg -L odbc-postgresql | grep -m 1 'psqlodbcw\.so$')")${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 bash "$top/stubs/sqlserver.sh"
+bash "$top/stubs/printer.sh"
 case "$mode" in
 test)
 	dotnet build "$top/tests/AD_Users.Tests"
@@ -27,7 +28,6 @@ test)
 	HOME="$home" DOTNET_CLI_HOME="$HOME" xvfb-run -a dotnet test --no-build "$top/tests/AD_Users.Tests"
 	;;
 start)
-	bash "$top/stubs/printer.sh"
 	dotnet build -c Release "$top/src/AD_Users"
 	export MONO_HELP_VIEWER=xchm PATH="$top/stubs:$PATH"
 	cd "$top/src/AD_Users/bin/Release/net48"
