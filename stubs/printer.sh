@@ -8,7 +8,7 @@ if [ -n "$missing" ]; then
 	apt-get update
 	DEBIAN_FRONTEND=noninteractive apt-get install -y --no-install-recommends $missing
 fi
-pgrep -x cupsd >/dev/null || cupsd
-for i in $(seq 1 20); do lpstat -r >/dev/null 2>&1 && break; sleep 0.5; done
+lpstat -r 2>/dev/null | grep -q "is running" || cupsd
+for i in $(seq 1 40); do lpstat -r 2>/dev/null | grep -q "is running" && break; sleep 0.5; done
 lpstat -p PDF >/dev/null 2>&1 || lpadmin -p PDF -E -v cups-pdf:/ -m "$(lpinfo -m | grep -m 1 -i 'cups-pdf' | cut -d ' ' -f 1)"
 lpadmin -d PDF
