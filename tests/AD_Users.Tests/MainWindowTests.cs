@@ -92,6 +92,60 @@ namespace AD_Users.Tests
 			}
 		}
 
+		private static Button button(Form dialog, string text)
+		{
+			return dialog.Controls.OfType<Button>().Single(b => b.Text == text);
+		}
+
+		[Fact]
+		public void SelectFileOpensTheChosenFile()
+		{
+			string file = Path.GetTempFileName();
+			File.WriteAllText(file, "sAMAccountName\r\njsmith\r\nmjones\r\n");
+			FormMain form = Program.Start();
+			try
+			{
+				// As Browse leaves it after choosing the file.
+				form.openFileDialog.FileName = file;
+				Assert.Equal(new[] { "Select File" }, Program.Answering(
+					() => Program.Call(form, "buttonSelect_Click", null, EventArgs.Empty),
+					dialog => button(dialog, "OK").PerformClick()));
+				Assert.Equal(2, form.users.Count);
+				Assert.Equal(file, Program.Get(form, "file"));
+			}
+			finally
+			{
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void OtherPropertyIsEditedInItsDialog()
+		{
+			FormMain form = Program.Start();
+			try
+			{
+				Property proxyAddresses = form.properties.Cast<Property>().Single(p => p.name == "proxyAddresses");
+				Button other = Program.Control<Button>(proxyAddresses, "button");
+				Program.Control<TabControl>(form, "tabControl").SelectedTab = (TabPage)other.Parent;
+				Func<string, string, string> edit = delegate(string value, string answer)
+				{
+					Program.Answering(() => other.PerformClick(), dialog =>
+					{
+						dialog.Controls.OfType<TextBox>().Single().Text = value;
+						button(dialog, answer).PerformClick();
+					});
+					return proxyAddresses.getValue();
+				};
+				Assert.Equal("SMTP:js@example.com,smtp:john@example.com", edit("SMTP:js@example.com,smtp:john@example.com", "OK"));
+				Assert.Equal("SMTP:js@example.com,smtp:john@example.com", edit("changed", "Cancel"));
+			}
+			finally
+			{
+				form.Close();
+			}
+		}
+
 		[Fact]
 		public void RowLongerThanTheHeaderIsLoggedAsAnError()
 		{
