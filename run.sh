@@ -25,7 +25,7 @@ test)
 	dotnet build "$top/tests/AD_Users.Tests"
 	# The tests run with a home folder of their own, where Mono keeps the registry they write.
 	home=$(mktemp -d)
-	HOME="$home" DOTNET_CLI_HOME="$HOME" xvfb-run -a dotnet test --no-build "$top/tests/AD_Users.Tests"
+	HOME="$home" xvfb-run -a dotnet test --no-build "$top/tests/AD_Users.Tests"
 	;;
 start)
 	dotnet build -c Release "$top/src/AD_Users"
