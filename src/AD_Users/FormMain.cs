@@ -831,6 +831,7 @@ namespace AD_Users
 				textBoxUsername.Text = EncDec.Decrypt((String)(rk.GetValue("Username")).ToString(),this.encpassword);
 				textBoxPassword.Text = EncDec.Decrypt((String)(rk.GetValue("Password")).ToString(),this.encpassword);
 				richTextBoxHomeMDB.Text = rk.GetValue("homeMDB").ToString();
+				rk.Close();
 			
 			}
 			catch(Exception ex) { }
@@ -853,16 +854,32 @@ namespace AD_Users
 					this.textBoxContainer.Text = s.Substring(6,s.Length-6);
 				}
 			}
+			foreach(string s in args)
+			{
+				if(s.IndexOf("/separator:")>=0)
+				{
+					separator = s.Substring("/separator:".Length,s.Length-"/separator:".Length)[0];
+				}
+				if(s.IndexOf("/subseparator:")>=0 || s.IndexOf("/subSeparator:")>=0)
+				{
+					// "/subseparator:" and "/subSeparator:" have the same length, so one cut works
+					// for both spellings. The new separator is pushed to every property that
+					// already exists.
+					subSeparator = s.Substring("/subseparator:".Length,s.Length-"/subseparator:".Length)[0];		
+					foreach(Property p in this.properties)
+					{
+						p.setSubSeparator(subSeparator);
+					}
+				}
+			}
 			leaveOpen = true;
 			bool validRead = false;
 			foreach (string s in args)
 			{
 				if(s.IndexOf("/file:")>=0)
 				{
-					// The file is read with the separator as it is at this point. /separator is
-					// parsed later, so on the command line it does not apply to /file.
-					openFile(s.Substring(6,s.Length-6));
-					validRead = true;
+					// The file is read with the separators given on the command line, parsed above.
+					validRead = openFile(s.Substring(6,s.Length-6));
 					leaveOpen = false;
 				}
 			}
@@ -950,26 +967,6 @@ namespace AD_Users
 					debugLog("Force validate mode activated");
 				}
 			}
-
-			foreach(string s in args)
-			{
-				if(s.IndexOf("/separator:")>=0)
-				{
-					separator = s.Substring("/separator:".Length,s.Length-"/separator:".Length)[0];
-				}
-				if(s.IndexOf("/subseparator:")>=0 || s.IndexOf("/subSeparator:")>=0)
-				{
-					// "/subseparator:" and "/subSeparator:" have the same length, so one cut works
-					// for both spellings. The new separator is pushed to every property that
-					// already exists.
-					subSeparator = s.Substring("/subseparator:".Length,s.Length-"/subseparator:".Length)[0];		
-					foreach(Property p in this.properties)
-					{
-						p.setSubSeparator(subSeparator);
-					}
-				}
-			}
-
 
 			foreach (string s in args)
 			{
@@ -1081,7 +1078,7 @@ namespace AD_Users
 	
 		} 
 
-		public void openFile(string  filename)
+		public bool openFile(string  filename)
 		{
 			// Trial Version
 			this.log("** Trial version restricted to importing 10 Users **");
@@ -1128,7 +1125,7 @@ namespace AD_Users
 
 			
 					this.log("Total users:" + users.Count);
-					this.file.Text = this.openFileDialog.FileName;
+					this.file.Text = filename;
 					
 					this.progress.Maximum = users.Count;
 					this.progress.Value = this.progress.Maximum;
@@ -1151,11 +1148,13 @@ namespace AD_Users
 				}
 
 				this.richTextBoxLog.Text = stringBuilder.ToString();
+				return true;
 			}
 			catch(Exception e)
 			{
 				log("Error opening file: " + e.Message);
 				flushLog();
+				return false;
 			}
 			
 			
@@ -1563,7 +1562,7 @@ namespace AD_Users
 				Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.CurrentUser;
 				// The key is created first, so that the write-enabled open below cannot return
 				// null on the first run.
-				rk.CreateSubKey("Software\\Dalterex\\AD Bulk Users");
+				rk.CreateSubKey("Software\\Dalterex\\AD Bulk Users").Close();
 				
 				
 				
@@ -1572,6 +1571,7 @@ namespace AD_Users
 				rk.SetValue("Username", EncDec.Encrypt(this.textBoxUsername.Text, this.encpassword));
 				rk.SetValue("Password", EncDec.Encrypt(this.textBoxPassword.Text, this.encpassword));
                 rk.SetValue("homeMDB", this.richTextBoxHomeMDB.Text);
+				rk.Close();
 			}
 			catch(Exception ex) {}
 		}

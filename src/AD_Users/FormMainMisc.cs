@@ -85,6 +85,8 @@ namespace AD_Users
             sw.WriteLine("On Error Resume Next");
             sw.WriteLine("Const Enabled = 1");
             sw.WriteLine("Const Disabled = 0");
+            sw.WriteLine("Const ADS_SECURE_AUTHENTICATION = &H1");
+            sw.WriteLine("Const ADS_SERVER_BIND = &H200");
             sw.WriteLine("Set dso = GetObject(\"LDAP:\")");
             sw.WriteLine("Set objUser = dso.OpenDSObject( _");
             // The bind uses the credentials typed into the form, which are written in plain text

@@ -347,46 +347,52 @@ namespace AD_Users
 			OdbcConnection myConnection = getConnection();
 			OdbcCommand myCommand = new OdbcCommand("select * from " + comboBoxTables.Text, myConnection);
 			myConnection.Open();
-			OdbcDataReader myReader;
-			myReader = myCommand.ExecuteReader();
-			bool headersRead = false;
-			while(myReader.Read())
+			try
 			{
-				int i;
-				// Column names are taken once, from the first row only. A table with no rows
-				// leaves both headers and users empty.
-				if ( !headersRead )
+				OdbcDataReader myReader;
+				myReader = myCommand.ExecuteReader();
+				bool headersRead = false;
+				while(myReader.Read())
 				{
+					int i;
+					// Column names are taken once, from the first row only. A table with no rows
+					// leaves both headers and users empty.
+					if ( !headersRead )
+					{
+						for (i = 0; i < myReader.FieldCount; i++)
+						{
+							parent.headers.Add(myReader.GetName(i));
+						}
+						headersRead = true;
+					}
+					User user = new User(parent);
 					for (i = 0; i < myReader.FieldCount; i++)
 					{
-						parent.headers.Add(myReader.GetName(i));
-					}
-					headersRead = true;
-				}
-				User user = new User(parent);
-				for (i = 0; i < myReader.FieldCount; i++)
-				{
-					// A NULL column is never marked defined on the user, so it counts as absent
-					// rather than as an empty string.
-					if ( !myReader.IsDBNull(i) )
-					{
-						try
+						// A NULL column is never marked defined on the user, so it counts as absent
+						// rather than as an empty string.
+						if ( !myReader.IsDBNull(i) )
 						{
-							// GetString can throw for columns that are not strings. Such a field
-							// is logged and skipped, and the row is still added.
-							string required = myReader.GetString(i);
-							user.setDefined(myReader.GetName(i));
-							user.setVal(myReader.GetName(i), required);
-						}
-						catch ( Exception )
-						{
-							parent.log("Error reading field :" + myReader.GetName(i) );
+							try
+							{
+								// GetString can throw for columns that are not strings. Such a field
+								// is logged and skipped, and the row is still added.
+								string required = myReader.GetString(i);
+								user.setDefined(myReader.GetName(i));
+								user.setVal(myReader.GetName(i), required);
+							}
+							catch ( Exception )
+							{
+								parent.log("Error reading field :" + myReader.GetName(i) );
+							}
 						}
 					}
+					parent.users.Add(user);
 				}
-				parent.users.Add(user);
 			}
-			myConnection.Close();
+			finally
+			{
+				myConnection.Close();
+			}
 		}
 
 		/// <summary>
@@ -414,8 +420,12 @@ namespace AD_Users
 			}
 			if ( textBoxUserName.Text.Length > 0 )
 			{
-				// The generated server string ends with ';', so UID and PWD are added as separate
-				// keys after it. With a blank password only UID is sent.
+				// UID and PWD are added as separate keys after a ';', which a typed string may
+				// lack. With a blank password only UID is sent.
+				if ( !connectionString.EndsWith(";") )
+				{
+					connectionString = connectionString + ";";
+				}
 				connectionString = connectionString + "UID=" + quoteValue(textBoxUserName.Text) + ";";
 				if ( !checkBoxBlankPassword.Checked )
 				{
@@ -473,10 +483,11 @@ namespace AD_Users
 		/// </summary>
 		private void populateTables()
 		{
+			OdbcConnection myConnection = null;
 			try
 			{
 				this.comboBoxTables.Items.Clear();
-				OdbcConnection myConnection = getConnection();
+				myConnection = getConnection();
 				OdbcCommand myCommand = new OdbcCommand("select name, user_name(uid) from sysobjects where type='U'", myConnection);
 				myConnection.Open();
 				OdbcDataReader myReader;
@@ -505,6 +516,11 @@ namespace AD_Users
 			catch ( Exception )
 			{
 				this.databaseChanged = true;
+				if ( myConnection != null )
+				{
+					myConnection.Close();
+				}
+				throw;
 			}
 		}
 
@@ -524,7 +540,7 @@ namespace AD_Users
 
 		private void radioButtonUseConnectionString_CheckedChanged(object sender, System.EventArgs e)
 		{
-			useDataSource(false);
+			useDataSource(!radioButtonUseConnectionString.Checked);
 		}
 
 		private void FormODBC_Load(object sender, System.EventArgs e)
@@ -550,6 +566,7 @@ namespace AD_Users
 				this.comboBoxDataSources.Text = regkey.GetValue("DataSource").ToString();
 				this.comboBoxTables.Text = regkey.GetValue("Table").ToString();
 				this.comboBoxDatabase.Text = regkey.GetValue("Database").ToString();
+				regkey.Close();
 			}
 			catch ( Exception ) {}
 		}
@@ -623,7 +640,7 @@ namespace AD_Users
 					RegistryKey regkey = Registry.CurrentUser;
 					// CreateSubKey makes sure the key exists, so that the writable OpenSubKey
 					// below finds it on first use.
-					regkey.CreateSubKey("Software\\Dalterex\\AD Bulk Users");
+					regkey.CreateSubKey("Software\\Dalterex\\AD Bulk Users").Close();
 					regkey = Registry.CurrentUser;
 					regkey = regkey.OpenSubKey("Software\\Dalterex\\AD Bulk Users",true);
 					regkey.SetValue("DBUsername",AD_Users.EncDec.Encrypt(textBoxUserName.Text,parent.encpassword));
@@ -645,6 +662,7 @@ namespace AD_Users
 					regkey.SetValue("DataSource",comboBoxDataSources.Text);
 					regkey.SetValue("Table",comboBoxTables.Text);
 					regkey.SetValue("Database",comboBoxDatabase.Text);
+					regkey.Close();
 				}
 				catch ( Exception ) {}
 			}

@@ -553,7 +553,8 @@ namespace AD_Users
 			if (type == "date")
 			{
 				checkBox.Enabled = enabled;
-				dateTimePicker.Enabled = enabled;
+				// The picker is usable only while the date is set.
+				dateTimePicker.Enabled = enabled && checkBox.Checked;
 			}
 
 			if (type == "boolean" || type == "redBoolean")
@@ -708,12 +709,13 @@ namespace AD_Users
 
 		public void groupSetValue(string s)
 		{
-			// An empty string still yields one empty entry. A group name that contains the
-			// separator becomes several entries.
+			// Empty entries, such as the one an empty string yields, are not listed. A group name
+			// that contains the separator becomes several entries.
 			string[] group = s.Split(this.subSeparator);
 			this.listBoxGroups.Items.Clear();
 			foreach (string g in group)
 			{
+				if (g.Length > 0)
 				this.listBoxGroups.Items.Add(g);
 			}
 		}

@@ -32,7 +32,9 @@ namespace SelectOU {
       DirectorySearcher searcher = new DirectorySearcher(entry);
       searcher.Filter = "(|(name=Users)(name=Computers))";
       searcher.SearchScope = SearchScope.OneLevel;
-      foreach (SearchResult result in searcher.FindAll()){
+      using (searcher)
+      using (SearchResultCollection results = searcher.FindAll())
+      foreach (SearchResult result in results){
            try {
              DirectoryEntry ent = new DirectoryEntry(result.Path);
              
@@ -61,7 +63,9 @@ namespace SelectOU {
     DirectorySearcher searcher = new DirectorySearcher(entry);
     searcher.Filter = "((objectclass=trustedDomain))";
     searcher.SearchScope = SearchScope.OneLevel;
-    foreach (SearchResult result in searcher.FindAll()){
+    using (searcher)
+    using (SearchResultCollection results = searcher.FindAll())
+    foreach (SearchResult result in results){
       try {
       string newDomain = result.Properties["name"][0].ToString();
         bool isAlreadyAdded = false;
@@ -79,7 +83,8 @@ namespace SelectOU {
       } catch(Exception e) {
       log("Error encountered while processing " + domain + "\n AD error message:" + e.Message); }
     }
-    } catch (Exception) {
+    } catch (Exception e) {
+      log("Error encountered while processing " + domain + "\n AD error message:" + e.Message);
     }
   }
 
@@ -96,7 +101,9 @@ namespace SelectOU {
     DirectorySearcher searcher = new DirectorySearcher(entry);
     searcher.Filter = "((objectclass=organizationalUnit))";
     searcher.SearchScope = SearchScope.OneLevel;
-    foreach (SearchResult result in searcher.FindAll()){
+    using (searcher)
+    using (SearchResultCollection results = searcher.FindAll())
+    foreach (SearchResult result in results){
       try {
         DirectoryEntry ent = new DirectoryEntry(result.Path);
         

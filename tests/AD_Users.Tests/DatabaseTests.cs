@@ -31,15 +31,19 @@ namespace AD_Users.Tests
 		[Fact]
 		public void ConnectionStringOnTheCommandLineLoadsTheTable()
 		{
-			FormMain form = Program.Start("/connectionString:Driver={SQL Server};Server=127.0.0.1;Database=adusers;",
-				"/table:users", "/dbUsername:" + login, "/dbPassword:" + password);
-			try
+			// The login is added after the string, which may end without a ';'.
+			foreach (string end in new[] { ";", "" })
 			{
-				assertSampleUsersShown(form);
-			}
-			finally
-			{
-				form.Close();
+				FormMain form = Program.Start("/connectionString:Driver={SQL Server};Server=127.0.0.1;Database=adusers" + end,
+					"/table:users", "/dbUsername:" + login, "/dbPassword:" + password);
+				try
+				{
+					assertSampleUsersShown(form);
+				}
+				finally
+				{
+					form.Close();
+				}
 			}
 		}
 

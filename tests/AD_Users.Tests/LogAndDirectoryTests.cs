@@ -139,6 +139,19 @@ namespace AD_Users.Tests
 			{
 				form.Close();
 			}
+
+			// A file that can't be read is not imported.
+			Assert.Empty(Program.Answering(() => form = Program.Start("/file:" + file + ".missing", "/import")));
+			try
+			{
+				string log = (string)Program.Get(form, "richTextBoxLog");
+				Assert.Contains("-Error opening file", log);
+				Assert.DoesNotContain("Import started", log);
+			}
+			finally
+			{
+				form.Close();
+			}
 		}
 
 		[Fact]

@@ -85,6 +85,30 @@ namespace AD_Users.Tests
 				Assert.Equal("CN=Staff,DC=example,DC=com;CN=Sales,DC=example,DC=com", memberOf.getValue());
 				Assert.Equal("jsmith", form.properties.Cast<Property>().Single(p => p.name == "sAMAccountName").getValue());
 				Assert.Contains("Total users:2", (string)Program.Get(form, "richTextBoxLog"));
+
+				// The second user has no groups; one added to it is its only group.
+				Program.Call(form, "buttonNext_Click", null, EventArgs.Empty);
+				Program.Control<TextBox>(memberOf, "textBoxGroup").Text = "CN=Staff,DC=example,DC=com";
+				Program.Call(memberOf, "buttonAdd_Click", null, EventArgs.Empty);
+				Assert.Equal("CN=Staff,DC=example,DC=com", memberOf.getValue());
+			}
+			finally
+			{
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void FileOnTheCommandLineIsSplitOnTheGivenSeparators()
+		{
+			string file = Path.GetTempFileName();
+			File.WriteAllText(file, "sAMAccountName;memberOf\r\njsmith;CN=Staff,DC=example,DC=com|CN=Sales,DC=example,DC=com\r\n");
+			FormMain form = Program.Start("/file:" + file, "/separator:;", "/subseparator:|");
+			try
+			{
+				Assert.Equal(new[] { "sAMAccountName", "memberOf" }, form.headers.Cast<string>());
+				Property memberOf = form.properties.Cast<Property>().Single(p => p.name == "memberOf");
+				Assert.Equal(2, Program.Control<ListBox>(memberOf, "listBoxGroups").Items.Count);
 			}
 			finally
 			{
